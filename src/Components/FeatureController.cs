@@ -1,0 +1,8 @@
+using DotNetNuke.Entities.Modules;
+
+namespace DotNetNuke.Modules.RalnoRen.Components
+{
+	public class FeatureController
+    { 
+	}
+}
