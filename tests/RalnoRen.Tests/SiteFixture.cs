@@ -85,13 +85,11 @@ namespace DotNetNuke.Modules.RalnoRen.Tests {
             return process;
         }
 
-        /// <summary>Sets elements of the module's settings file, which the View page creates first.</summary>
+        /// <summary>Sets elements of a new settings file, with the defaults that the View page writes.</summary>
         public void Configure(params string[] namesAndValues)
         {
-            if (!File.Exists(SettingsFile))
-            {
-                new Browser().Get(Url);
-            }
+            File.Delete(SettingsFile);
+            new Browser().Get(Url);
             XmlDocument settings = new XmlDocument();
             settings.Load(SettingsFile);
             for (int i = 0; i < namesAndValues.Length; i += 2)
