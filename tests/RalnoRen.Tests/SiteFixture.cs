@@ -21,7 +21,12 @@ namespace DotNetNuke.Modules.RalnoRen.Tests {
         public readonly int SmtpPort = FreePort();
         private readonly Process _server;
 
-        public SiteFixture()
+        public SiteFixture() : this("-1")
+        {
+        }
+
+        /// <summary>A site where the user with this id (-1: nobody) is signed in.</summary>
+        protected SiteFixture(string userId)
         {
             Root = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(Root, "start")))
@@ -37,7 +42,8 @@ namespace DotNetNuke.Modules.RalnoRen.Tests {
             Run("rm", "-rf", Path.Combine(Site, "Portals"), Path.Combine(Site, "App_Data"));
             Directory.CreateDirectory(Path.Combine(Site, "Portals/0"));
             string webConfig = Path.Combine(Site, "web.config");
-            File.WriteAllText(webConfig, File.ReadAllText(webConfig).Replace("port=\"25\"", "port=\"" + SmtpPort + "\""));
+            File.WriteAllText(webConfig, File.ReadAllText(webConfig).Replace("port=\"25\"", "port=\"" + SmtpPort + "\"")
+                .Replace("key=\"UserId\" value=\"-1\"", "key=\"UserId\" value=\"" + userId + "\""));
 
             int httpPort = FreePort();
             ProcessStartInfo start = new ProcessStartInfo("bash", Path.Combine(Root, "start")) { UseShellExecute = false };
@@ -134,5 +140,15 @@ namespace DotNetNuke.Modules.RalnoRen.Tests {
 
     [CollectionDefinition("site")]
     public class SiteCollection : ICollectionFixture<SiteFixture> {
+    }
+
+    public class SignedInSiteFixture : SiteFixture {
+        public SignedInSiteFixture() : base("7")
+        {
+        }
+    }
+
+    [CollectionDefinition("signed-in")]
+    public class SignedInCollection : ICollectionFixture<SignedInSiteFixture> {
     }
 }

@@ -85,4 +85,24 @@ namespace DotNetNuke.Modules.RalnoRen.Tests {
             Assert.DoesNotContain("class=\"error\"", browser.PostBack(settings, "__EVENTTARGET", "update"));
         }
     }
+
+    [Collection("signed-in")]
+    public class SignedInTests {
+        private readonly SiteFixture _site;
+
+        public SignedInTests(SignedInSiteFixture site)
+        {
+            _site = site;
+        }
+
+        // Job 1: a signed-in user's first name, last name and e-mail are filled in.
+        [Fact]
+        public void ViewFillsInTheSignedInUser()
+        {
+            string page = new Browser().Get(_site.Url);
+            Assert.Contains("value=\"Ada\" name=\"module$txtname\"", page);
+            Assert.Contains("value=\"Lovelace\" name=\"module$txtsurname\"", page);
+            Assert.Contains("value=\"ada@example.com\" name=\"module$txtemail\"", page);
+        }
+    }
 }
