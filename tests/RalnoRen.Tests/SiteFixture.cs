@@ -17,7 +17,7 @@ namespace DotNetNuke.Modules.RalnoRen.Tests {
     ///     server keeping its mail in a Maildir) on free ports.
     /// </summary>
     public class SiteFixture : IDisposable {
-        public readonly string Root, Work, Site, MailDir, Url, SettingsFile;
+        public readonly string Work, Site, MailDir, Url, SettingsFile;
         public readonly int SmtpPort = FreePort();
         private readonly Process _server;
 
@@ -28,17 +28,17 @@ namespace DotNetNuke.Modules.RalnoRen.Tests {
         /// <summary>A site where the user with this id (-1: nobody) is signed in.</summary>
         protected SiteFixture(string userId)
         {
-            Root = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(Root, "start")))
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "start")))
             {
-                Root = Directory.GetParent(Root.TrimEnd('/')).FullName;
+                root = Directory.GetParent(root.TrimEnd('/')).FullName;
             }
             Work = Path.Combine(Path.GetTempPath(), "ralnoren-" + Guid.NewGuid().ToString("N"));
             Site = Path.Combine(Work, "site");
             MailDir = Path.Combine(Work, "mail");
             SettingsFile = Path.Combine(Site, "Portals/0/contactformdata-0-370-.xml");
             Directory.CreateDirectory(Work);
-            Run("cp", "-r", Path.Combine(Root, "stubs/site"), Site);
+            Run("cp", "-r", Path.Combine(root, "stubs/site"), Site);
             Run("rm", "-rf", Path.Combine(Site, "Portals"), Path.Combine(Site, "App_Data"));
             Directory.CreateDirectory(Path.Combine(Site, "Portals/0"));
             string webConfig = Path.Combine(Site, "web.config");
@@ -46,7 +46,7 @@ namespace DotNetNuke.Modules.RalnoRen.Tests {
                 .Replace("key=\"UserId\" value=\"-1\"", "key=\"UserId\" value=\"" + userId + "\""));
 
             int httpPort = FreePort();
-            ProcessStartInfo start = new ProcessStartInfo("bash", Path.Combine(Root, "start")) { UseShellExecute = false };
+            ProcessStartInfo start = new ProcessStartInfo("bash", Path.Combine(root, "start")) { UseShellExecute = false };
             start.EnvironmentVariables["SITE"] = Site;
             start.EnvironmentVariables["MAILDIR"] = MailDir;
             start.EnvironmentVariables["SMTP_PORT"] = SmtpPort.ToString();
