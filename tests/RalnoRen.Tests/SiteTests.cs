@@ -1,5 +1,7 @@
 namespace DotNetNuke.Modules.RalnoRen.Tests {
     using System.IO;
+    using System.Net;
+    using System.Net.Http;
     using System.Text.RegularExpressions;
     using System.Xml;
     using Xunit;
@@ -32,6 +34,12 @@ namespace DotNetNuke.Modules.RalnoRen.Tests {
 
             _site.Configure("showcaptcha", "0");
             Assert.DoesNotContain("module_showcaptcha", new Browser().Get(_site.Url));
+
+            // The file holds the SMTP password: the site does not serve it.
+            using (HttpClient client = new HttpClient())
+            {
+                Assert.Equal(HttpStatusCode.Forbidden, client.GetAsync(_site.Url.Replace("Default.aspx", "Portals/0/contactformdata-0-370-.xml")).Result.StatusCode);
+            }
         }
 
         // Job 3: the Edit action, titled from the resource, opens Edit.
