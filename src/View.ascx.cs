@@ -117,7 +117,7 @@ namespace DotNetNuke.Modules.RalnoRen {
                     showcaptcha.Visible = true;
                 }
 
-                if (base.UserId.ToString() != "-1")
+                if (base.UserId.ToString() != "-1" && !Page.IsPostBack)
                 {
                     txtname.Text = base.UserInfo.FirstName;
                     txtsurname.Text = base.UserInfo.LastName;

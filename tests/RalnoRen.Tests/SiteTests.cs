@@ -103,14 +103,18 @@ namespace DotNetNuke.Modules.RalnoRen.Tests {
             _site = site;
         }
 
-        // Job 1: a signed-in user's first name, last name and e-mail are filled in.
+        // Job 1: a signed-in user's first name, last name and e-mail are filled in, and what the user types over them stays.
         [Fact]
         public void ViewFillsInTheSignedInUser()
         {
-            string page = new Browser().Get(_site.Url);
+            Browser browser = new Browser();
+            string page = browser.Get(_site.Url);
             Assert.Contains("value=\"Ada\" name=\"module$txtname\"", page);
             Assert.Contains("value=\"Lovelace\" name=\"module$txtsurname\"", page);
             Assert.Contains("value=\"ada@example.com\" name=\"module$txtemail\"", page);
+
+            page = browser.PostBack(_site.Url, "module$txtname", "Bob", "module$contactcaptcha", "", "module$btnsubmit", "Send");
+            Assert.Contains("value=\"Bob\" name=\"module$txtname\"", page);
         }
     }
 }
