@@ -284,7 +284,7 @@ namespace DotNetNuke.Modules.RalnoRen {
 
                 System.Net.Mail.MailMessage MailMessage = new System.Net.Mail.MailMessage();
                 System.Net.Mail.MailAddress _to = new System.Net.Mail.MailAddress(_toAddress.ToString());
-                System.Net.Mail.MailAddress _from = new System.Net.Mail.MailAddress(txtemail.Text.ToString());
+                System.Net.Mail.MailAddress _from = new System.Net.Mail.MailAddress(_fromAddress.ToString());
                 System.Net.Mail.MailAddress _replyto = new System.Net.Mail.MailAddress(txtemail.Text.ToString());
 
                 

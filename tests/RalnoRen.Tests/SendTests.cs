@@ -63,7 +63,8 @@ namespace DotNetNuke.Modules.RalnoRen.Tests {
 
             string[] mails = TakeMail(_site.MailDir);
             string message = Assert.Single(mails, m => m.Contains("\nTo: owner@example.com"));
-            Assert.Contains("From: jo@example.org", message);
+            Assert.Contains("From: site@example.com", message);
+            Assert.Contains("Reply-To: jo@example.org", message);
             Assert.Contains("X-RcptTo: owner@example.com, copy@example.com", message);
             Assert.Contains("Subject: Contact", message);
             Assert.Contains("Name: Jo<", message);
