@@ -308,10 +308,14 @@ namespace DotNetNuke.Modules.RalnoRen {
                 MailMessage.ReplyTo = new System.Net.Mail.MailAddress(txtemail.Text.ToString());
 
                 System.Net.Mail.SmtpClient _Client = new System.Net.Mail.SmtpClient(pemail.ToString());
-                _Client.Port = Convert.ToInt32(SmtpPort);
+                // The host's server takes its port and SSL from the site's mail settings.
+                if (useDNNsmtp != "1")
+                {
+                    _Client.Port = Convert.ToInt32(SmtpPort);
 
-                if(useSSL == "1"){
-                    _Client.EnableSsl = true;
+                    if(useSSL == "1"){
+                        _Client.EnableSsl = true;
+                    }
                 }
 
                 _Client.Credentials = new System.Net.NetworkCredential(puser, ppass);
@@ -364,6 +368,11 @@ namespace DotNetNuke.Modules.RalnoRen {
                 System.Net.Mail.MailAddress _toReply = new System.Net.Mail.MailAddress(txtemail.Text.ToString());
 
                 System.Net.Mail.SmtpClient _Client = new System.Net.Mail.SmtpClient(pemail.ToString());
+                if (useDNNsmtp == "0")
+                {
+                    _Client.Port = Convert.ToInt32(SmtpPort);
+                    _Client.EnableSsl = useSSL == "1";
+                }
 
                 string from = _ReplyFrom.ToString();
 

@@ -39,7 +39,7 @@ namespace DotNetNuke.Modules.RalnoRen.Tests {
         [Fact]
         public void CaptchaOnlyPassesTheCodeShown()
         {
-            _site.Configure("showcaptcha", "1", "reply", "0", "UseDNNsmpt", "1", "SMTPPort", _site.SmtpPort.ToString());
+            _site.Configure("showcaptcha", "1", "reply", "0", "UseDNNsmpt", "1");
             Browser browser = new Browser();
             browser.Get(_site.Url);
 
@@ -54,7 +54,8 @@ namespace DotNetNuke.Modules.RalnoRen.Tests {
         [Fact]
         public void MessageAndAutoReplyGoThroughTheHostsServer()
         {
-            _site.Configure("showcaptcha", "0", "reply", "1", "UseDNNsmpt", "1", "SMTPServer", "unused.example.com", "SMTPPort", _site.SmtpPort.ToString(),
+            // The module's own port and SSL are not the host's.
+            _site.Configure("showcaptcha", "0", "reply", "1", "UseDNNsmpt", "1", "SMTPServer", "unused.example.com", "SMTPPort", SiteFixture.FreePort().ToString(), "SMTPSSL", "1",
                 "tomail", "owner@example.com", "bccmail", "copy@example.com", "frommail", "site@example.com",
                 "subject", "Contact", "Replysubject", "Thanks", "replytext", "&lt;p&gt;We will answer &amp; soon&lt;/p&gt;");
             Browser browser = new Browser();
@@ -90,12 +91,12 @@ namespace DotNetNuke.Modules.RalnoRen.Tests {
                     Assert.True(i < 100, "the SMTP server did not start");
                     Thread.Sleep(100);
                 }
-                _site.Configure("showcaptcha", "0", "reply", "0", "UseDNNsmpt", "0", "SMTPServer", "127.0.0.2", "SMTPPort", port.ToString());
+                _site.Configure("showcaptcha", "0", "reply", "1", "UseDNNsmpt", "0", "SMTPServer", "127.0.0.2", "SMTPPort", port.ToString());
                 Browser browser = new Browser();
                 browser.Get(_site.Url);
                 Assert.Contains(Sent, Send(browser));
 
-                Assert.Single(TakeMail(mailDir));
+                Assert.Equal(2, TakeMail(mailDir).Length);
                 Assert.Empty(TakeMail(_site.MailDir));
             }
             finally
