@@ -55,7 +55,7 @@ namespace DotNetNuke.Modules.RalnoRen {
                 string HTTPAlias = base.PortalAlias.HTTPAlias.ToString();
                 int portalid = base.PortalId;
                 int moduleid = base.ModuleId;
-                string applicationpath = Server.HtmlEncode(Request.PhysicalApplicationPath);
+                string applicationpath = Request.PhysicalApplicationPath;
                 string dir = "Portals\\" + portalid.ToString();
                 string path = applicationpath.ToString() + dir.ToString() + "\\contactformdata-" + portalid.ToString() + "-" + moduleid.ToString() + "-.xml";
 
@@ -130,7 +130,7 @@ namespace DotNetNuke.Modules.RalnoRen {
             {
                 int portalid = base.PortalId;
                 int moduleid = base.ModuleId;
-                string applicationpath = Server.HtmlEncode(Request.PhysicalApplicationPath);
+                string applicationpath = Request.PhysicalApplicationPath;
                 string dir = "Portals\\" + portalid.ToString();
                 string path = applicationpath.ToString() + dir.ToString() + "\\contactformdata-" + portalid.ToString() + "-" + moduleid.ToString() + "-.xml";
 

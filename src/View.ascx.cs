@@ -63,7 +63,7 @@ namespace DotNetNuke.Modules.RalnoRen {
 
                 int portalid = base.PortalId;
                 int moduleid = base.ModuleId;
-                string applicationpath = Server.HtmlEncode(Request.PhysicalApplicationPath);
+                string applicationpath = Request.PhysicalApplicationPath;
                 string dir = "Portals\\" + portalid.ToString();
                 string path = applicationpath.ToString() + dir.ToString() + "\\contactformdata-" + portalid.ToString() + "-" + moduleid.ToString() + "-.xml";
 
@@ -155,7 +155,7 @@ namespace DotNetNuke.Modules.RalnoRen {
 
                 int portalid = base.PortalId;
                 int moduleid = base.ModuleId;
-                string applicationpath = Server.HtmlEncode(Request.PhysicalApplicationPath);
+                string applicationpath = Request.PhysicalApplicationPath;
                 string dir = "Portals\\" + portalid.ToString();
                 string path = applicationpath.ToString() + dir.ToString() + "\\contactformdata-" + portalid.ToString() + "-" + moduleid.ToString() + "-.xml";
 
@@ -381,7 +381,7 @@ namespace DotNetNuke.Modules.RalnoRen {
                 msg.Subject = _replysubject.ToString();
                 msg.IsBodyHtml = true;
                 string[] enc = { "&lt;", "&gt;", "&amp;", "&quot;" };
-                string[] chr = { "<", ">", "&", "'" };
+                string[] chr = { "<", ">", "&", "\"" };
                 string decodedstring = "";
 
                 for (int i = 0; i < 4; i++)
