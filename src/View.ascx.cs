@@ -94,10 +94,6 @@ namespace DotNetNuke.Modules.RalnoRen {
                     postWriter.Close();
                 }
 
-                string applicationpath2 = Server.HtmlEncode(Request.PhysicalApplicationPath);
-                string dir2 = "Portals\\" + portalid.ToString();
-                string path2 = applicationpath.ToString() + dir.ToString() + "\\contactformdata-" + portalid.ToString() + "-" + moduleid.ToString() + "-.xml";
-
                 XmlDocument xmldoc = new XmlDocument();
                 xmldoc.Load(path.ToString());
 
@@ -117,15 +113,12 @@ namespace DotNetNuke.Modules.RalnoRen {
                     showcaptcha.Visible = true;
                 }
 
-                if (base.UserId.ToString() != "-1" && !Page.IsPostBack)
+                if (base.UserId != -1 && !Page.IsPostBack)
                 {
                     txtname.Text = base.UserInfo.FirstName;
                     txtsurname.Text = base.UserInfo.LastName;
                     txtemail.Text = base.UserInfo.Email;
                 }
-
-
-                string AbsolutePath = Server.MapPath("''");
 
                 if ((Page.IsPostBack == false))
                 {
@@ -151,8 +144,6 @@ namespace DotNetNuke.Modules.RalnoRen {
         {
             if (IsPostBack)
             {
-                string Email = txtemail.Text.ToString();
-
                 int portalid = base.PortalId;
                 int moduleid = base.ModuleId;
                 string applicationpath = Request.PhysicalApplicationPath;
@@ -170,12 +161,6 @@ namespace DotNetNuke.Modules.RalnoRen {
                 string replymsg = xmldoc.GetElementsByTagName("replytext")[0].InnerText;
                 string replytext = xmldoc.GetElementsByTagName("reply")[0].InnerText;
                 string displaycaptcha = xmldoc.GetElementsByTagName("showcaptcha")[0].InnerText;
-                string usedDNNsmtp = xmldoc.GetElementsByTagName("UseDNNsmpt")[0].InnerText;
-                string smtpserver = xmldoc.GetElementsByTagName("SMTPServer")[0].InnerText;
-                string smtpusername = xmldoc.GetElementsByTagName("SMTPUsername")[0].InnerText;
-                string smtppassword = xmldoc.GetElementsByTagName("SMTPPassword")[0].InnerText;
-                string smtpport = xmldoc.GetElementsByTagName("SMTPPort")[0].InnerText;
-                string smtpUseSSL = xmldoc.GetElementsByTagName("SMTPSSL")[0].InnerText;
 
 
                 if (displaycaptcha == "1")
@@ -258,16 +243,9 @@ namespace DotNetNuke.Modules.RalnoRen {
                 sb.Append("<br />");
                 sb.Append("You may reply to this email by clicking on the reply button on your email application");
 
-                PortalInfo Portal = new PortalInfo();
-
                 string pemail = null;
                 string puser = null;
                 string ppass = null;
-
-                PortalSettings PortalSettings = base.PortalSettings;
-                string strEmail = PortalSettings.Email.ToString();
-                string strHost = PortalSettings.PortalAlias.HTTPAlias.ToString();
-
 
                 if (useDNNsmtp == "1")
                 {
@@ -285,7 +263,6 @@ namespace DotNetNuke.Modules.RalnoRen {
                 System.Net.Mail.MailMessage MailMessage = new System.Net.Mail.MailMessage();
                 System.Net.Mail.MailAddress _to = new System.Net.Mail.MailAddress(_toAddress.ToString());
                 System.Net.Mail.MailAddress _from = new System.Net.Mail.MailAddress(_fromAddress.ToString());
-                System.Net.Mail.MailAddress _replyto = new System.Net.Mail.MailAddress(txtemail.Text.ToString());
 
                 
                 
@@ -327,7 +304,6 @@ namespace DotNetNuke.Modules.RalnoRen {
             catch (Exception ex)
             {
                 DotNetNuke.Services.Log.EventLog.LogInfo objeventlog = new DotNetNuke.Services.Log.EventLog.LogInfo();
-                string strDate = System.DateTime.Now.ToString();
                 DotNetNuke.Services.Log.EventLog.ExceptionLogController objExceptionLog = new DotNetNuke.Services.Log.EventLog.ExceptionLogController();
                 objeventlog.AddProperty("Contact Form Error", ex.ToString());
                 objeventlog.LogPortalID = base.PortalId;
@@ -374,34 +350,25 @@ namespace DotNetNuke.Modules.RalnoRen {
                     _Client.EnableSsl = useSSL == "1";
                 }
 
-                string from = _ReplyFrom.ToString();
-
                 msg.To.Add(_toReply);
-                msg.From = new System.Net.Mail.MailAddress(from);
+                msg.From = new System.Net.Mail.MailAddress(_ReplyFrom);
                 msg.Subject = _replysubject.ToString();
                 msg.IsBodyHtml = true;
                 string[] enc = { "&lt;", "&gt;", "&amp;", "&quot;" };
                 string[] chr = { "<", ">", "&", "\"" };
-                string decodedstring = "";
 
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < enc.Length; i++)
                 {
-                    decodedstring = _ReplyText.Replace(enc[i], chr[i]);
-                    _ReplyText = decodedstring;
+                    _ReplyText = _ReplyText.Replace(enc[i], chr[i]);
                 }
 
                 StringBuilder htmlBuilder = new StringBuilder();
-                string oldString = _ReplyText.ToString();
-                string newString = oldString.Replace("&lt;", "<");
-                newString.ToString();
-                newString.Replace("&gt;", ">");
-
 
                 htmlBuilder.Append("<html>");
                 htmlBuilder.Append("<head>");
                 htmlBuilder.Append("</head>");
                 htmlBuilder.Append("<body>");
-                htmlBuilder.Append(decodedstring.ToString()); 
+                htmlBuilder.Append(_ReplyText);
                 htmlBuilder.Append("</body>");
                 htmlBuilder.Append("</html>");
                 msg.Body = htmlBuilder.ToString();
@@ -415,7 +382,6 @@ namespace DotNetNuke.Modules.RalnoRen {
             {
 
                 DotNetNuke.Services.Log.EventLog.LogInfo objeventlog = new DotNetNuke.Services.Log.EventLog.LogInfo();
-                string strDate = System.DateTime.Now.ToString();
                 DotNetNuke.Services.Log.EventLog.ExceptionLogController objExceptionLog = new DotNetNuke.Services.Log.EventLog.ExceptionLogController();
                 objeventlog.LogTypeKey = DotNetNuke.Services.Log.EventLog.ExceptionLogController.ExceptionLogType.GENERAL_EXCEPTION.ToString();
                 objeventlog.AddProperty("Contact Form Error", ex.ToString());
