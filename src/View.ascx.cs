@@ -24,7 +24,7 @@ namespace DotNetNuke.Modules.RalnoRen {
         string useDNNsmtp;
         string SmtpServer;
         string SmtpUsername;
-        string SMtpPassword;
+        string SmtpPassword;
         string SmtpPort;
         string useSSL;
 
@@ -101,7 +101,7 @@ namespace DotNetNuke.Modules.RalnoRen {
                 useDNNsmtp = xmldoc.GetElementsByTagName("UseDNNsmpt")[0].InnerText;
                 SmtpServer = xmldoc.GetElementsByTagName("SMTPServer")[0].InnerText;
                 SmtpUsername = xmldoc.GetElementsByTagName("SMTPUsername")[0].InnerText;
-                SMtpPassword = xmldoc.GetElementsByTagName("SMTPPassword")[0].InnerText;
+                SmtpPassword = xmldoc.GetElementsByTagName("SMTPPassword")[0].InnerText;
                 SmtpPort = xmldoc.GetElementsByTagName("SMTPPort")[0].InnerText;
                 useSSL = xmldoc.GetElementsByTagName("SMTPSSL")[0].InnerText;
 
@@ -256,7 +256,7 @@ namespace DotNetNuke.Modules.RalnoRen {
                 else {
                     puser = SmtpUsername;
                     pemail = SmtpServer;
-                    ppass = SMtpPassword;
+                    ppass = SmtpPassword;
                 
                 }
 
@@ -329,7 +329,7 @@ namespace DotNetNuke.Modules.RalnoRen {
                 if (useDNNsmtp == "0")
                 {
                     puser = SmtpUsername;
-                    ppass = SMtpPassword;
+                    ppass = SmtpPassword;
                     pemail = SmtpServer;
                 }
                 else
