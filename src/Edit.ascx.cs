@@ -67,7 +67,7 @@ namespace DotNetNuke.Modules.RalnoRen {
                 string bccmail = xmldoc.GetElementsByTagName("bccmail")[0].InnerText;
                 string subject = xmldoc.GetElementsByTagName("subject")[0].InnerText;
                 string replysubject = xmldoc.GetElementsByTagName("Replysubject")[0].InnerText;
-                string replymsg = xmldoc.GetElementsByTagName("reply")[0].InnerText;
+                string sendreply = xmldoc.GetElementsByTagName("reply")[0].InnerText;
                 string replytext = xmldoc.GetElementsByTagName("replytext")[0].InnerText;
                 string displaycaptcha = xmldoc.GetElementsByTagName("showcaptcha")[0].InnerText;
                 string usedDNNsmtp = xmldoc.GetElementsByTagName("UseDNNsmpt")[0].InnerText;
@@ -89,7 +89,7 @@ namespace DotNetNuke.Modules.RalnoRen {
                 txtreplysubject.Text = replysubject.ToString();
                 txtSubject.Text = subject.ToString();
 
-                if (replymsg == "1")
+                if (sendreply == "1")
                 {
                     chksendreply.Checked = true;
                 }

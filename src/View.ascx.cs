@@ -158,8 +158,8 @@ namespace DotNetNuke.Modules.RalnoRen {
                 string bccmail = xmldoc.GetElementsByTagName("bccmail")[0].InnerText;
                 string subject = xmldoc.GetElementsByTagName("subject")[0].InnerText;
                 string replysubject = xmldoc.GetElementsByTagName("Replysubject")[0].InnerText;
-                string replymsg = xmldoc.GetElementsByTagName("replytext")[0].InnerText;
-                string replytext = xmldoc.GetElementsByTagName("reply")[0].InnerText;
+                string replytext = xmldoc.GetElementsByTagName("replytext")[0].InnerText;
+                string sendreply = xmldoc.GetElementsByTagName("reply")[0].InnerText;
                 string displaycaptcha = xmldoc.GetElementsByTagName("showcaptcha")[0].InnerText;
 
 
@@ -175,9 +175,9 @@ namespace DotNetNuke.Modules.RalnoRen {
                         if (SendEmail(tomail.ToString(), frommail.ToString(), bccmail.ToString(), subject.ToString()) == true)
                         {
                             lblmsg.Text = "Message Sent Successful ";
-                            if (replytext.ToString() == "1")
+                            if (sendreply == "1")
                             {
-                                if (SendReplyMail(frommail.ToString(), replymsg.ToString(), replysubject) == true)
+                                if (SendReplyMail(frommail, replytext, replysubject) == true)
                                 {
                                     lblmsg.Text = "Message Sent Successful ";
                                 }
@@ -207,9 +207,9 @@ namespace DotNetNuke.Modules.RalnoRen {
                     if (this.SendEmail(tomail.ToString(), frommail.ToString(), bccmail.ToString(), subject.ToString()) == true)
                     {
                         lblmsg.Text = "Message Sent Successful ";
-                        if (replytext.ToString() == "1")
+                        if (sendreply == "1")
                         {
-                            if (SendReplyMail(frommail.ToString(), replymsg.ToString(), replysubject) == true)
+                            if (SendReplyMail(frommail, replytext, replysubject) == true)
                             {
                                 lblmsg.Text = "Message Sent Successful ";
                             }
@@ -243,19 +243,19 @@ namespace DotNetNuke.Modules.RalnoRen {
                 sb.Append("<br />");
                 sb.Append("You may reply to this email by clicking on the reply button on your email application");
 
-                string pemail = null;
+                string pserver = null;
                 string puser = null;
                 string ppass = null;
 
                 if (useDNNsmtp == "1")
                 {
                     puser = DotNetNuke.Entities.Host.Host.SMTPUsername.ToString();
-                    pemail = DotNetNuke.Entities.Host.Host.SMTPServer.ToString();
+                    pserver = DotNetNuke.Entities.Host.Host.SMTPServer.ToString();
                     ppass = DotNetNuke.Entities.Host.Host.SMTPPassword.ToString();
                 }
                 else {
                     puser = SmtpUsername;
-                    pemail = SmtpServer;
+                    pserver = SmtpServer;
                     ppass = SmtpPassword;
                 
                 }
@@ -284,7 +284,7 @@ namespace DotNetNuke.Modules.RalnoRen {
                 MailMessage.Body = sb.ToString();
                 MailMessage.ReplyTo = new System.Net.Mail.MailAddress(txtemail.Text.ToString());
 
-                System.Net.Mail.SmtpClient _Client = new System.Net.Mail.SmtpClient(pemail.ToString());
+                System.Net.Mail.SmtpClient _Client = new System.Net.Mail.SmtpClient(pserver);
                 // The host's server takes its port and SSL from the site's mail settings.
                 if (useDNNsmtp != "1")
                 {
@@ -324,26 +324,26 @@ namespace DotNetNuke.Modules.RalnoRen {
             {
                 string puser = null;
                 string ppass = null;
-                string pemail = null;
+                string pserver = null;
 
                 if (useDNNsmtp == "0")
                 {
                     puser = SmtpUsername;
                     ppass = SmtpPassword;
-                    pemail = SmtpServer;
+                    pserver = SmtpServer;
                 }
                 else
                 {
                     puser = DotNetNuke.Entities.Host.Host.SMTPUsername.ToString();
                     ppass = DotNetNuke.Entities.Host.Host.SMTPPassword.ToString();
-                    pemail = DotNetNuke.Entities.Host.Host.SMTPServer.ToString();
+                    pserver = DotNetNuke.Entities.Host.Host.SMTPServer.ToString();
                 
                 }
 
                 System.Net.Mail.MailMessage msg = new System.Net.Mail.MailMessage();
                 System.Net.Mail.MailAddress _toReply = new System.Net.Mail.MailAddress(txtemail.Text.ToString());
 
-                System.Net.Mail.SmtpClient _Client = new System.Net.Mail.SmtpClient(pemail.ToString());
+                System.Net.Mail.SmtpClient _Client = new System.Net.Mail.SmtpClient(pserver);
                 if (useDNNsmtp == "0")
                 {
                     _Client.Port = Convert.ToInt32(SmtpPort);
