@@ -1,7 +1,7 @@
 <%@ Control Language="C#" AutoEventWireup="false" Inherits="DotNetNuke.Modules.RalnoRen.Edit" %>
 <%@ Register TagPrefix="dnn" Namespace="DotNetNuke.UI.UserControls" Assembly="DotNetNuke" %>
 <table>
-    <tr><td>To</td><td><asp:TextBox ID="txtToMeail" runat="server" /></td></tr>
+    <tr><td>To</td><td><asp:TextBox ID="txtToMail" runat="server" /></td></tr>
     <tr><td>From</td><td><asp:TextBox ID="txtFromMail" runat="server" /></td></tr>
     <tr><td>Bcc</td><td><asp:TextBox ID="txtBCCMail" runat="server" /></td></tr>
     <tr><td>Subject</td><td><asp:TextBox ID="txtSubject" runat="server" /></td></tr>

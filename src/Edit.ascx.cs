@@ -13,7 +13,7 @@ namespace DotNetNuke.Modules.RalnoRen {
 	
 	public class Edit : RalnoRenModuleBase {
 
-        protected System.Web.UI.WebControls.TextBox txtToMeail;
+        protected System.Web.UI.WebControls.TextBox txtToMail;
         protected System.Web.UI.WebControls.TextBox txtFromMail;
         protected System.Web.UI.WebControls.TextBox txtBCCMail;
         protected System.Web.UI.WebControls.TextBox txtSubject;
@@ -52,7 +52,6 @@ namespace DotNetNuke.Modules.RalnoRen {
         private void Page_Load(object sender, System.EventArgs e) {
             if (!(IsPostBack))
             {
-                string HTTPAlias = base.PortalAlias.HTTPAlias.ToString();
                 int portalid = base.PortalId;
                 int moduleid = base.ModuleId;
                 string applicationpath = Request.PhysicalApplicationPath;
@@ -78,7 +77,7 @@ namespace DotNetNuke.Modules.RalnoRen {
                 string smtpUseSSL = xmldoc.GetElementsByTagName("SMTPSSL")[0].InnerText;
 
                 txtBCCMail.Text = bccmail.ToString();
-                txtToMeail.Text = tomail.ToString();
+                txtToMail.Text = tomail.ToString();
                 txtFromMail.Text = frommail.ToString();
                 txtreplymail.Text = replytext.ToString();
                 txtsmtpserver.Text = smtpserver.ToString();
@@ -137,7 +136,7 @@ namespace DotNetNuke.Modules.RalnoRen {
                 XmlDocument xmldoc = new XmlDocument();
                 xmldoc.Load(path);
                 XmlNodeList categories = xmldoc.SelectNodes("/contactformdb/contactsettings");
-                categories[0].ChildNodes[0].InnerText = txtToMeail.Text.ToString();
+                categories[0].ChildNodes[0].InnerText = txtToMail.Text.ToString();
                 categories[0].ChildNodes[1].InnerText = txtFromMail.Text.ToString();
                 categories[0].ChildNodes[2].InnerText = txtBCCMail.Text.ToString();
                 categories[0].ChildNodes[3].InnerText = txtSubject.Text.ToString();

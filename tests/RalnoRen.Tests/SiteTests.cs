@@ -65,7 +65,7 @@ namespace DotNetNuke.Modules.RalnoRen.Tests {
             Assert.Contains("Thanks a lot</textarea>", page);
 
             browser.PostBack(edit, "__EVENTTARGET", "module$linkupdate",
-                "module$txtToMeail", "to@example.com", "module$txtFromMail", "from@example.com", "module$txtBCCMail", "bcc@example.com",
+                "module$txtToMail", "to@example.com", "module$txtFromMail", "from@example.com", "module$txtBCCMail", "bcc@example.com",
                 "module$txtSubject", "New subject", "module$txtreplysubject", "New reply subject",
                 "module$txtsmtpserver", "smtp.example.com", "module$txtsmtpusername", "user", "module$txtsmtppassword", "password",
                 "module$txtsmtpport", "587", "module$checkuseSSL", "on", "module$txtreplymail", "New reply text");
