@@ -3,7 +3,7 @@ namespace DotNetNuke.Modules.RalnoRen.Tests {
     using Xunit;
 
     public class DataProviderTests {
-        // Job 6: the provider is created by name from the RalnoRen assembly, once, from the "data" provider settings.
+        // The provider is created by name from the RalnoRen assembly, once, from the "data" provider settings.
         [Fact]
         public void InstanceReadsTheDataProviderSettingsOnce()
         {

@@ -7,7 +7,7 @@ namespace DotNetNuke.Modules.RalnoRen.Tests {
     using System.Threading;
     using Xunit;
 
-    /// <summary>Job 2: sending the form, through the served site and real SMTP servers.</summary>
+    /// <summary>Sending the form, through the served site and real SMTP servers.</summary>
     [Collection("site")]
     public class SendTests {
         private const string Sent = "Message Sent Successful";

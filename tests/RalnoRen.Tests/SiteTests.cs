@@ -16,7 +16,7 @@ namespace DotNetNuke.Modules.RalnoRen.Tests {
             _site = site;
         }
 
-        // Job 1: the first request writes the defaults; showcaptcha decides the captcha panel; nobody is signed in.
+        // The first request writes the defaults; showcaptcha decides the captcha panel; nobody is signed in.
         [Fact]
         public void ViewCreatesTheSettingsFileAndShowsTheCaptchaAsSet()
         {
@@ -42,7 +42,7 @@ namespace DotNetNuke.Modules.RalnoRen.Tests {
             }
         }
 
-        // Job 3: the Edit action, titled from the resource, opens Edit.
+        // The Edit action, titled from the resource, opens Edit.
         [Fact]
         public void ViewShowsTheEditActionThatOpensEdit()
         {
@@ -53,7 +53,7 @@ namespace DotNetNuke.Modules.RalnoRen.Tests {
             Assert.Contains("module$linkupdate", browser.Get(_site.Url.Replace("/Default.aspx", action.Groups[1].Value)));
         }
 
-        // Job 4: Edit shows the file's values, and Update writes each field to its own element.
+        // Edit shows the file's values, and Update writes each field to its own element.
         [Fact]
         public void EditShowsAndUpdatesEverySetting()
         {
@@ -83,7 +83,7 @@ namespace DotNetNuke.Modules.RalnoRen.Tests {
             }
         }
 
-        // Job 5: the host's settings page opens the control and saves it.
+        // The host's settings page opens the control and saves it.
         [Fact]
         public void SettingsOpensAndUpdates()
         {
@@ -103,7 +103,7 @@ namespace DotNetNuke.Modules.RalnoRen.Tests {
             _site = site;
         }
 
-        // Job 1: a signed-in user's first name, last name and e-mail are filled in, and what the user types over them stays.
+        // A signed-in user's first name, last name and e-mail are filled in, and what the user types over them stays.
         [Fact]
         public void ViewFillsInTheSignedInUser()
         {
