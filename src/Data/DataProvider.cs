@@ -32,7 +32,7 @@ namespace DotNetNuke.Modules.RalnoRen.Data
         /// </remarks>
         public static DataProvider Instance() {
 			if (provider == null) {
-				System.Type objProviderType = System.Type.GetType("DotNetNuke.Modules.RalnoRen.Data.SqlDataprovider,RalnoRen", true, true);
+				System.Type objProviderType = System.Type.GetType("DotNetNuke.Modules.RalnoRen.Data.SqlDataProvider,RalnoRen", true, true);
 				
 				// get an instance of the provider
 				provider = (DataProvider) Activator.CreateInstance(objProviderType);
